@@ -7,12 +7,10 @@ using R2API.Utils;
 using RoR2;
 using UnityEngine;
 using BepInEx;
-using MonoMod.RuntimeDetour;
 using BepInEx.Configuration;
 using PelreRen.Items;
 using PelreRen.Equipment;
 using UnityEngine.AddressableAssets;
-using R2API.ContentManagement;
 
 namespace PelreRen
 {

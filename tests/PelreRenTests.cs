@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using BepInEx;
+using PelreRen;
+using PelreRen.Equipment;
+using PelreRen.Items;
+using R2API;
+using RoR2;
+using UnityEngine;
+using Xunit;
+
+// the game's events are static: one plug-in for the whole run, one test at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class PelreRenTests
+{
+    // the user has already blacklisted Cracked Mirror from the AI in the config file
+    static readonly Lazy<Main> main = new Lazy<Main>(() =>
+    {
+        var configPath = Path.Combine(Path.GetTempPath(), "PelreRen-" + Guid.NewGuid());
+        Directory.CreateDirectory(configPath);
+        File.WriteAllText(Path.Combine(configPath, "VELREZO.PelreRen.cfg"), "[Item: Cracked Mirror]\nBlacklist Item from AI Use? = true\n");
+        return Host.Load(configPath);
+    });
+
+    static T Item<T>() => main.Value.Items.OfType<T>().Single();
+
+    static MysteriousRemote Remote => main.Value.Equipments.OfType<MysteriousRemote>().Single();
+
+    [Fact]
+    public void LoadRegistersItemsAndEquipmentWithTheirTokens()
+    {
+        var mirror = Item<CrackedMirror>().ItemDef;
+        var zippo = Item<SagesZippo>().ItemDef;
+        var remote = Remote.EquipmentDef;
+        Assert.Contains(mirror, ItemAPI.items.Select(custom => custom.ItemDef));
+        Assert.Contains(zippo, ItemAPI.items.Select(custom => custom.ItemDef));
+        Assert.Contains(remote, ItemAPI.equipments.Select(custom => custom.EquipmentDef));
+        Assert.Equal(("Cracked Mirror", ItemTier.Tier3), (Language.GetString(mirror.nameToken), mirror.tier));
+        Assert.Equal(("Sage's Zippo", ItemTier.Tier2), (Language.GetString(zippo.nameToken), zippo.tier));
+        Assert.Equal(("Mysterious Remote", 30f), (Language.GetString(remote.nameToken), remote.cooldown));
+        Assert.Equal(Item<SagesZippo>().ItemLore, Language.GetString(zippo.loreToken));
+        Assert.StartsWith("Silence", Language.GetString(remote.pickupToken));
+        Assert.NotNull(mirror.pickupModelPrefab);
+        Assert.NotNull(remote.pickupIconSprite);
+
+        // the bundle's stubbed materials wear the game's shader
+        Assert.All(Main.assetBundle.LoadAllAssets<Material>(), material => Assert.Same(main.Value.hgStandard, material.shader));
+    }
+
+    [Fact]
+    public void ConfigBlacklistsFromAIAndLeavesOutWhatIsDisabled()
+    {
+        Assert.Contains(ItemTag.AIBlacklist, Item<CrackedMirror>().ItemDef.tags);
+        Assert.Contains(ItemTag.AIBlacklist, Item<SagesZippo>().ItemDef.tags);
+
+        // the user turns everything off: the next load registers nothing
+        var file = Path.Combine(Paths.ConfigPath, "VELREZO.PelreRen.cfg");
+        File.WriteAllText(file, File.ReadAllText(file).Replace("Enable Item? = True", "Enable Item? = false").Replace("Enable Equipment? = True", "Enable Equipment? = false"));
+        var registered = ItemAPI.items.Count + ItemAPI.equipments.Count;
+        var reloaded = Host.Load(Paths.ConfigPath);
+        Assert.Empty(reloaded.Items);
+        Assert.Empty(reloaded.Equipments);
+        Assert.Equal(registered, ItemAPI.items.Count + ItemAPI.equipments.Count);
+    }
+}
