@@ -23,3 +23,23 @@ foreach (var equipment in ItemAPI.equipments.Select(custom => custom.EquipmentDe
 {
     Console.WriteLine($"{Text(equipment.nameToken)} (equipment, {equipment.cooldown} s): {Text(equipment.descriptionToken)}");
 }
+
+// Cracked Mirror: a player with two of them uses a skill with a cooldown, then the ice wall
+var mirror = main.Items.OfType<CrackedMirror>().FirstOrDefault();
+if (mirror != null)
+{
+    var player = Host.Spawn("Commando", TeamIndex.Player, 0f);
+    var special = player.skillLocator.special;
+    var iceWall = Host.Skill(player.gameObject, "MAGE_UTILITY_ICE_NAME", 12f);
+    player.RecalculateStats();
+    Console.Write($"Cracked Mirror x2: damage {player.damage:0.##} -> ");
+    player.inventory.GiveItem(mirror.ItemDef, 2);
+    player.RecalculateStats();
+    Console.WriteLine($"{player.damage:0.##}, health {player.healthComponent.health}");
+    special.cooldownRemaining = special.baseRechargeInterval;
+    player.OnSkillActivated(special);
+    Console.WriteLine($"  after {special.skillDef.skillNameToken} ({special.baseRechargeInterval} s cooldown): health {player.healthComponent.health}");
+    iceWall.cooldownRemaining = iceWall.baseRechargeInterval;
+    player.OnSkillActivated(iceWall);
+    Console.WriteLine($"  after the ice wall: health {player.healthComponent.health}");
+}

@@ -47,6 +47,7 @@ public class PelreRenTests
 
         // the bundle's stubbed materials wear the game's shader
         Assert.All(Main.assetBundle.LoadAllAssets<Material>(), material => Assert.Same(main.Value.hgStandard, material.shader));
+        Assert.Contains(CrackedMirror.bleedVFX, ContentAddition.effects);
     }
 
     [Fact]
@@ -63,5 +64,39 @@ public class PelreRenTests
         Assert.Empty(reloaded.Items);
         Assert.Empty(reloaded.Equipments);
         Assert.Equal(registered, ItemAPI.items.Count + ItemAPI.equipments.Count);
+    }
+
+    [Fact]
+    public void CrackedMirrorAddsDamagePerStack()
+    {
+        var body = Host.Spawn("Commando", TeamIndex.Player, 0f);
+        body.inventory.GiveItem(Item<CrackedMirror>().ItemDef, 2);
+        body.RecalculateStats();
+        Assert.Equal(12f * (1f + 0.6f * 2), body.damage, 3);
+    }
+
+    [Fact]
+    public void CrackedMirrorHurtsOnlyForSkillsOnCooldownAndNeverKills()
+    {
+        var holder = Host.Spawn("Artificer", TeamIndex.Player, 0f);
+        var other = Host.Spawn("Commando", TeamIndex.Player, 0f);
+        holder.inventory.GiveItem(Item<CrackedMirror>().ItemDef, 2);
+        var special = holder.skillLocator.special;
+        var iceWall = Host.Skill(holder.gameObject, "MAGE_UTILITY_ICE_NAME", 12f);
+
+        // no cooldown remaining, the ice wall, and a body without the item: no cost
+        holder.OnSkillActivated(special);
+        iceWall.cooldownRemaining = other.skillLocator.special.cooldownRemaining = 12f;
+        holder.OnSkillActivated(iceWall);
+        other.OnSkillActivated(other.skillLocator.special);
+        Assert.Equal((100f, 100f), (holder.healthComponent.health, other.healthComponent.health));
+
+        // 2% of 100 health, two stacks, a 9 s cooldown: 36 a use, never below 1
+        special.cooldownRemaining = 9f;
+        holder.OnSkillActivated(special);
+        Assert.Equal(64f, holder.healthComponent.health, 3);
+        holder.OnSkillActivated(special);
+        holder.OnSkillActivated(special);
+        Assert.Equal(1f, holder.healthComponent.health);
     }
 }
