@@ -43,3 +43,19 @@ if (mirror != null)
     player.OnSkillActivated(iceWall);
     Console.WriteLine($"  after the ice wall: health {player.healthComponent.health}");
 }
+
+// Sage's Zippo: a player with three of them hits a Lemurian 50 times for 12, with a fixed seed
+var zippo = main.Items.OfType<SagesZippo>().FirstOrDefault();
+if (zippo != null)
+{
+    var player = Host.Spawn("Commando", TeamIndex.Player, 100f);
+    var lemurian = Host.Spawn("Lemurian", TeamIndex.Monster, 105f);
+    player.inventory.GiveItem(zippo.ItemDef, 3);
+    UnityEngine.Random.InitState(42);
+    for (var i = 0; i < 50; i++)
+    {
+        lemurian.healthComponent.TakeDamage(new DamageInfo { attacker = player.gameObject, damage = 12f });
+    }
+    var burns = lemurian.GetComponent<DotController>().dots;
+    Console.WriteLine($"Sage's Zippo x3: {burns.Count} of 50 hits burned; burn totals {string.Join(", ", burns.Select(burn => burn.totalDamage))}");
+}

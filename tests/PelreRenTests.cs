@@ -99,4 +99,35 @@ public class PelreRenTests
         holder.OnSkillActivated(special);
         Assert.Equal(1f, holder.healthComponent.health);
     }
+
+    [Fact]
+    public void SagesZippoBurnsOnSomeHitsOfItsHolderOnly()
+    {
+        var holder = Host.Spawn("Commando", TeamIndex.Player, 0f);
+        var other = Host.Spawn("Commando", TeamIndex.Player, 0f);
+        var enemy = Host.Spawn("Lemurian", TeamIndex.Monster, 5f);
+        var zippo = Item<SagesZippo>();
+        holder.inventory.GiveItem(zippo.ItemDef, 3);
+        var carried = new DamageInfo { attacker = holder.gameObject, damage = 10f };
+        carried.procChainMask.AddProc(zippo.sagesZippoProcType);
+        UnityEngine.Random.InitState(1);
+
+        // no proc coefficient, no item, or a hit that carries the Zippo's proc: no burn
+        for (var i = 0; i < 100; i++)
+        {
+            enemy.healthComponent.TakeDamage(new DamageInfo { attacker = holder.gameObject, damage = 10f, procCoefficient = 0f });
+            enemy.healthComponent.TakeDamage(new DamageInfo { attacker = other.gameObject, damage = 10f });
+            enemy.healthComponent.TakeDamage(carried);
+        }
+        Assert.Null(enemy.GetComponent<DotController>());
+
+        // 10% of hits burn for 5 + 3 + 3 times the damage
+        for (var i = 0; i < 100; i++)
+        {
+            enemy.healthComponent.TakeDamage(new DamageInfo { attacker = holder.gameObject, damage = 10f });
+        }
+        var burns = enemy.GetComponent<DotController>().dots;
+        Assert.InRange(burns.Count, 1, 30);
+        Assert.All(burns, burn => Assert.Equal((DotController.DotIndex.Burn, 110f, holder.gameObject), (burn.dotIndex, burn.totalDamage.Value, burn.attackerObject)));
+    }
 }
