@@ -59,3 +59,25 @@ if (zippo != null)
     var burns = lemurian.GetComponent<DotController>().dots;
     Console.WriteLine($"Sage's Zippo x3: {burns.Count} of 50 hits burned; burn totals {string.Join(", ", burns.Select(burn => burn.totalDamage))}");
 }
+
+// Mysterious Remote: a player uses it with a Lemurian 10 m away, one 30 m away and an ally beside it
+var remote = main.Equipments.OfType<MysteriousRemote>().FirstOrDefault();
+if (remote != null)
+{
+    var near = Host.Spawn("Lemurian at 10 m", TeamIndex.Monster, 210f);
+    var bodies = new[] { near, Host.Spawn("Lemurian at 30 m", TeamIndex.Monster, 230f), Host.Spawn("Engineer", TeamIndex.Player, 201f) };
+    Host.Spawn("Captain", TeamIndex.Player, 200f).GetComponent<EquipmentSlot>().PerformEquipmentAction(remote.EquipmentDef);
+    void Show(CharacterBody body, string when)
+    {
+        var skills = body.skillLocator;
+        Console.WriteLine($"  {when}, {body.gameObject.name}: muted {body.HasBuff(MysteriousRemote.muteBuff.buffIndex)}, skills {string.Join(", ", new[] { skills.primary, skills.secondary, skills.utility, skills.special }.Select(skill => skill.skillDef.name))}");
+    }
+    Console.WriteLine("Mysterious Remote:");
+    foreach (var body in bodies) Show(body, "used");
+    for (var i = 0; i < 525; i++)
+    {
+        near.gameObject.SendMessage("FixedUpdate");
+        if (i == 24) Console.WriteLine($"  after 0.5 s, {near.gameObject.name} is pushed down at {-near.characterMotor.velocity.y} m/s");
+    }
+    Show(near, "after 10.5 s");
+}

@@ -1,4 +1,4 @@
-// stand-in for BepInEx: plug-in attributes, paths, the logger and a config file kept on disk
+// stand-in for BepInEx: attributes, paths, logger, a config file on disk
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace BepInEx
 {
-    public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
+    public enum DependencyFlags { HardDependency = 1 }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute

@@ -1,4 +1,4 @@
-// stand-in for R2API (language, items, content, prefabs, stats, network attribute) and MMHOOK's On. hooks of the game
+// stand-in for R2API, and for MMHOOK's On. hooks of the game
 using System;
 using System.Collections.Generic;
 using System.Linq;

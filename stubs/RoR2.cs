@@ -1,4 +1,4 @@
-// stand-in for Risk of Rain 2 (RoR2) and its addressable assets: bodies, health, skills, items, buffs and dots, no game loop
+// stand-in for Risk of Rain 2 and its addressable assets, no game loop
 using System;
 using System.Collections.Generic;
 using System.IO;

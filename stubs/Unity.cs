@@ -1,4 +1,4 @@
-// stand-in for Unity (UnityEngine and UNet): plain objects, components and values, no engine behind them
+// stand-in for Unity (UnityEngine, UNet): plain objects and values, no engine
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj is GameObject gameObject) gameObject.components.ToList().ForEach(Destroy);
             if (obj is Component component && component.gameObject.components.Remove(component)) component.Call("OnDestroy");
             obj.destroyed = true;
         }
@@ -62,7 +61,6 @@ namespace UnityEngine
         internal override Object Copy()
         {
             var copy = new GameObject(name);
-            copy.transform.position = transform.position;
             foreach (var component in components.Where(c => c != transform))
             {
                 var clone = (Component)component.Copy();
@@ -112,13 +110,6 @@ namespace UnityEngine
         internal Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
 
         public void SetTexture(string name, Texture2D value) => textures[name] = value;
-
-        internal override Object Copy()
-        {
-            var copy = (Material)base.Copy();
-            copy.textures = new Dictionary<string, Texture2D>(textures);
-            return copy;
-        }
     }
 
     public class ParticleSystemRenderer : Component { public Material material; }
@@ -132,25 +123,14 @@ namespace UnityEngine
         public MainModule main = new MainModule();
         public ColorOverLifetimeModule colorOverLifetime = new ColorOverLifetimeModule();
 
-        // a copy gets modules of its own
-        internal override Object Copy()
-        {
-            var copy = (ParticleSystem)base.Copy();
-            copy.main = (MainModule)main.Copy();
-            copy.colorOverLifetime = (ColorOverLifetimeModule)colorOverLifetime.Copy();
-            return copy;
-        }
-
-        public class Module { internal object Copy() => MemberwiseClone(); }
-
-        public class MainModule : Module
+        public class MainModule
         {
             public MinMaxCurve startLifetime, startSpeed, startDelay, startSize;
             public MinMaxGradient startColor;
             public ParticleSystemSimulationSpace simulationSpace;
         }
 
-        public class ColorOverLifetimeModule : Module { public MinMaxGradient color; }
+        public class ColorOverLifetimeModule { public MinMaxGradient color; }
 
         public struct MinMaxCurve { public ParticleSystemCurveMode mode; public float constant, constantMin, constantMax; }
 
@@ -251,7 +231,7 @@ namespace UnityEngine
         public static AssetBundle LoadFromFile(string path)
         {
             if (!File.Exists(path)) return null;
-            var bundle = new AssetBundle { name = Path.GetFileName(path) };
+            var bundle = new AssetBundle();
             foreach (var parts in File.ReadAllLines(path).Where(l => l.Trim() != "").Select(l => l.Trim().Split(' ', 2)))
             {
                 bundle.listed[parts[0]] = parts.Length > 1 ? parts[1] : "";

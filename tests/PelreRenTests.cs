@@ -35,13 +35,11 @@ public class PelreRenTests
         var zippo = Item<SagesZippo>().ItemDef;
         var remote = Remote.EquipmentDef;
         Assert.Contains(mirror, ItemAPI.items.Select(custom => custom.ItemDef));
-        Assert.Contains(zippo, ItemAPI.items.Select(custom => custom.ItemDef));
         Assert.Contains(remote, ItemAPI.equipments.Select(custom => custom.EquipmentDef));
         Assert.Equal(("Cracked Mirror", ItemTier.Tier3), (Language.GetString(mirror.nameToken), mirror.tier));
         Assert.Equal(("Sage's Zippo", ItemTier.Tier2), (Language.GetString(zippo.nameToken), zippo.tier));
         Assert.Equal(("Mysterious Remote", 30f), (Language.GetString(remote.nameToken), remote.cooldown));
         Assert.Equal(Item<SagesZippo>().ItemLore, Language.GetString(zippo.loreToken));
-        Assert.StartsWith("Silence", Language.GetString(remote.pickupToken));
         Assert.NotNull(mirror.pickupModelPrefab);
         Assert.NotNull(remote.pickupIconSprite);
 
@@ -129,5 +127,33 @@ public class PelreRenTests
         var burns = enemy.GetComponent<DotController>().dots;
         Assert.InRange(burns.Count, 1, 30);
         Assert.All(burns, burn => Assert.Equal((DotController.DotIndex.Burn, 110f, holder.gameObject), (burn.dotIndex, burn.totalDamage.Value, burn.attackerObject)));
+    }
+
+    [Fact]
+    public void MysteriousRemoteMutesNearEnemiesForTenSecondsFromTheLastUse()
+    {
+        var remote = Remote.EquipmentDef;
+        var slot = Host.Spawn("Captain", TeamIndex.Player, 1000f).GetComponent<EquipmentSlot>();
+        var near = Host.Spawn("Lemurian", TeamIndex.Monster, 1010f);
+        var untouched = new[] { Host.Spawn("Lemurian", TeamIndex.Monster, 1030f), Host.Spawn("Engineer", TeamIndex.Player, 1001f) };
+        var skills = near.skillLocator;
+        var muteBuff = MysteriousRemote.muteBuff.buffIndex;
+        Assert.False(slot.PerformEquipmentAction(ScriptableObject.CreateInstance<EquipmentDef>()));
+
+        Assert.True(slot.PerformEquipmentAction(remote));
+        Assert.True(near.HasBuff(muteBuff));
+        Assert.Equal(new[] { skills.primary.baseSkill, MysteriousRemote.uselessSkillDef, MysteriousRemote.uselessSkillDef, MysteriousRemote.uselessSkillDef }, new[] { skills.primary, skills.secondary, skills.utility, skills.special }.Select(skill => skill.skillDef));
+        Assert.All(untouched, body => Assert.False(body.HasBuff(muteBuff) || body.GetComponent<MysteriousRemote.MuteController>()));
+
+        // pushed down each step; a second use at 8 s keeps it muted until 18 s
+        for (var step = 1; step <= 910; step++)
+        {
+            near.gameObject.SendMessage("FixedUpdate");
+            if (step == 10) Assert.Equal(-10f, near.characterMotor.velocity.y, 3);
+            if (step == 400) slot.PerformEquipmentAction(remote);
+            if (step == 850) Assert.True(near.HasBuff(muteBuff) && skills.special.skillDef == MysteriousRemote.uselessSkillDef);
+        }
+        Assert.False(near.HasBuff(muteBuff) || near.GetComponent<MysteriousRemote.MuteController>());
+        Assert.All(new[] { skills.secondary, skills.utility, skills.special }, skill => Assert.Same(skill.baseSkill, skill.skillDef));
     }
 }

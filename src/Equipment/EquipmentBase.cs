@@ -28,22 +28,25 @@ namespace PelreRen.Equipment
 
         protected abstract bool ActivateEquipment(EquipmentSlot slot);
 
+        // the game's text token for a part such as NAME
+        private string Token(string part) => "EQUIPMENT_" + EquipmentLangTokenName + "_" + part;
+
         protected void CreateLang()
         {
-            LanguageAPI.Add("EQUIPMENT_" + EquipmentLangTokenName + "_NAME", EquipmentName);
-            LanguageAPI.Add("EQUIPMENT_" + EquipmentLangTokenName + "_PICKUP", EquipmentPickupDesc);
-            LanguageAPI.Add("EQUIPMENT_" + EquipmentLangTokenName + "_DESCRIPTION", EquipmentFullDescription);
-            LanguageAPI.Add("EQUIPMENT_" + EquipmentLangTokenName + "_LORE", EquipmentLore);
+            LanguageAPI.Add(Token("NAME"), EquipmentName);
+            LanguageAPI.Add(Token("PICKUP"), EquipmentPickupDesc);
+            LanguageAPI.Add(Token("DESCRIPTION"), EquipmentFullDescription);
+            LanguageAPI.Add(Token("LORE"), EquipmentLore);
         }
 
         protected void CreateEquipment()
         {
             EquipmentDef = ScriptableObject.CreateInstance<EquipmentDef>();
             EquipmentDef.name = "EQUIPMENT_" + EquipmentLangTokenName;
-            EquipmentDef.nameToken = "EQUIPMENT_" + EquipmentLangTokenName + "_NAME";
-            EquipmentDef.pickupToken = "EQUIPMENT_" + EquipmentLangTokenName + "_PICKUP";
-            EquipmentDef.descriptionToken = "EQUIPMENT_" + EquipmentLangTokenName + "_DESCRIPTION";
-            EquipmentDef.loreToken = "EQUIPMENT_" + EquipmentLangTokenName + "_LORE";
+            EquipmentDef.nameToken = Token("NAME");
+            EquipmentDef.pickupToken = Token("PICKUP");
+            EquipmentDef.descriptionToken = Token("DESCRIPTION");
+            EquipmentDef.loreToken = Token("LORE");
             EquipmentDef.pickupModelPrefab = EquipmentModel;
             EquipmentDef.pickupIconSprite = EquipmentIcon;
             EquipmentDef.cooldown = Cooldown;

@@ -32,22 +32,25 @@ namespace PelreRen.Items
 
         public abstract void Hooks();
 
+        // the game's text token for a part such as NAME
+        private string Token(string part) => "ITEM_" + ItemLangTokenName + "_" + part;
+
         protected void CreateLang()
         {
-            LanguageAPI.Add("ITEM_" + ItemLangTokenName + "_NAME", ItemName);
-            LanguageAPI.Add("ITEM_" + ItemLangTokenName + "_PICKUP", ItemPickupDesc);
-            LanguageAPI.Add("ITEM_" + ItemLangTokenName + "_DESCRIPTION", ItemFullDescription);
-            LanguageAPI.Add("ITEM_" + ItemLangTokenName + "_LORE", ItemLore);
+            LanguageAPI.Add(Token("NAME"), ItemName);
+            LanguageAPI.Add(Token("PICKUP"), ItemPickupDesc);
+            LanguageAPI.Add(Token("DESCRIPTION"), ItemFullDescription);
+            LanguageAPI.Add(Token("LORE"), ItemLore);
         }
 
         protected void CreateItem()
         {
             ItemDef = ScriptableObject.CreateInstance<ItemDef>();
             ItemDef.name = "ITEM_" + ItemLangTokenName;
-            ItemDef.nameToken = "ITEM_" + ItemLangTokenName + "_NAME";
-            ItemDef.pickupToken = "ITEM_" + ItemLangTokenName + "_PICKUP";
-            ItemDef.descriptionToken = "ITEM_" + ItemLangTokenName + "_DESCRIPTION";
-            ItemDef.loreToken = "ITEM_" + ItemLangTokenName + "_LORE";
+            ItemDef.nameToken = Token("NAME");
+            ItemDef.pickupToken = Token("PICKUP");
+            ItemDef.descriptionToken = Token("DESCRIPTION");
+            ItemDef.loreToken = Token("LORE");
             ItemDef.tier = Tier;
             ItemDef.pickupModelPrefab = ItemModel;
             ItemDef.pickupIconSprite = ItemIcon;
