@@ -41,7 +41,7 @@ namespace PelreRen
         private void Awake()
         {
             ModLogger = Logger;
-            config = new ConfigFile(Paths.ConfigPath + "\\VELREZO." + PluginName + ".cfg", true);
+            config = new ConfigFile(Paths.ConfigPath + "\\" + PluginGUID + ".cfg", true);
 
             assetBundle = AssetBundle.LoadFromFile(Assembly.GetExecutingAssembly().Location.Replace(PluginName + ".dll", "pelreren"));
 
