@@ -63,7 +63,7 @@ namespace PelreRen.Items
             if (procChainMask.HasProc(sagesZippoProcType)) return;
 
             var itemCount = GetCount(attackerBody);
-            var burnDamage = 5f + 3f * (itemCount - 1);
+            var burnDamageCoefficient = 5f + 3f * (itemCount - 1);
 
             if (itemCount > 0 && Util.CheckRoll(10f * damageInfo.procCoefficient, characterMaster))
             {
@@ -71,9 +71,9 @@ namespace PelreRen.Items
                 {
                     attackerObject = attackerBody.gameObject,
                     victimObject = victim.gameObject,
-                    maxStacksFromAttacker = new uint?(uint.MaxValue),
+                    maxStacksFromAttacker = uint.MaxValue,
                     dotIndex = DotController.DotIndex.Burn,
-                    totalDamage = damageInfo.damage * burnDamage,
+                    totalDamage = damageInfo.damage * burnDamageCoefficient,
                     damageMultiplier = 4f
                 };
 
