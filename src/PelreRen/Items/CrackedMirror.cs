@@ -46,32 +46,32 @@ namespace PelreRen.Items
             var effectComponent = bleedVFX.GetComponent<EffectComponent>();
             effectComponent.applyScale = true;
 
-            var particleComponent = bleedVFX.transform.GetChild(0).GetComponent<ParticleSystem>().main;
+            var mainModule = bleedVFX.transform.GetChild(0).GetComponent<ParticleSystem>().main;
 
-            var startLifetime = particleComponent.startLifetime;
+            var startLifetime = mainModule.startLifetime;
             startLifetime.constantMin = 0.3f;
             startLifetime.constantMax = 0.5f;
-            particleComponent.startLifetime = startLifetime;
+            mainModule.startLifetime = startLifetime;
 
-            var startSpeed = particleComponent.startSpeed;
+            var startSpeed = mainModule.startSpeed;
             startSpeed.constantMin = 5f;
             startSpeed.constantMax = 10f;
-            particleComponent.startSpeed = startSpeed;
+            mainModule.startSpeed = startSpeed;
 
-            particleComponent.simulationSpace = ParticleSystemSimulationSpace.World;
+            mainModule.simulationSpace = ParticleSystemSimulationSpace.World;
 
-            var startDelay = particleComponent.startDelay;
+            var startDelay = mainModule.startDelay;
             startDelay.constant = 0.15f;
-            particleComponent.startDelay = startDelay;
+            mainModule.startDelay = startDelay;
 
-            var startSize = particleComponent.startSize;
+            var startSize = mainModule.startSize;
             startSize.mode = ParticleSystemCurveMode.Constant;
             startSize.constant = 1f;
-            particleComponent.startSize = startSize;
+            mainModule.startSize = startSize;
 
-            var startColor = particleComponent.startColor;
+            var startColor = mainModule.startColor;
             startColor.color = new Color32(109, 23, 20, 180);
-            particleComponent.startColor = startColor;
+            mainModule.startColor = startColor;
 
             ContentAddition.AddEffect(bleedVFX);
 
@@ -89,7 +89,7 @@ namespace PelreRen.Items
                 var itemCount = GetCount(self);
                 if (itemCount > 0 && skill.cooldownRemaining > 0f && skill.skillDef.skillNameToken != "MAGE_UTILITY_ICE_NAME") // exclude icicle
                 {
-                    DamageInfo dotDamage = new DamageInfo()
+                    DamageInfo selfDamage = new DamageInfo()
                     {
                         attacker = self.gameObject,
                         crit = false,
@@ -103,7 +103,7 @@ namespace PelreRen.Items
                         damageType = DamageType.NonLethal
                     };
 
-                    healthComponent.TakeDamage(dotDamage);
+                    healthComponent.TakeDamage(selfDamage);
 
                     Vector3 offset = new Vector3(Random.Range(-1f, 1f), Random.Range(-0.5f, 0.5f), Random.Range(-1f, 1f));
                     EffectManager.SpawnEffect(bleedVFX, new EffectData()
