@@ -20,7 +20,7 @@ namespace PelreRen.Equipment
         public override string EquipmentName => "Mysterious Remote";
         public override string EquipmentLangTokenName => "SAGE_MYSTERIOUS_REMOTE";
         public override string EquipmentPickupDesc => "Silence and force nearby enemies to the ground.";
-        public override string EquipmentFullDescription => $"<style=cIsUtility>Silence</style> enemies within an <style=cIsUtility>18m</style> radius, <style=cIsUtility>disabling their non-primary skills</style> and <style=cIsUtility>forcing them to the ground</style> for <style=cIsUtility>10s</style>.";
+        public override string EquipmentFullDescription => "<style=cIsUtility>Silence</style> enemies within an <style=cIsUtility>18m</style> radius, <style=cIsUtility>disabling their non-primary skills</style> and <style=cIsUtility>forcing them to the ground</style> for <style=cIsUtility>10s</style>.";
         public override string EquipmentLore => "<style=cMono>//--AUTO-TRANSCRIPTION FROM ROOM 5012A OF UES [Redacted]--//</style>\r\n\r\n\"Look at this.\"\r\n\r\n\"What is that, the remote to your [Redacted]?\"\r\n\r\n\"Heh. No. I don't know what it is, actually. We found it on the planet.\"\r\n\r\n\"Press a button, see what it does.\"\r\n\r\n\"Sure, what's the worst that could happen.\"\r\n\r\n...\r\n\r\n\"Nothing happened.\"\r\n\r\n...\r\n\r\n\"Dude? You good?\"\r\n\r\n...\r\n\r\n\"Are you...?\"\r\n\r\n...\r\n\r\n\"Hahaha! That's mint! Maybe I'll keep you like this so I don't have to hear any more of your [Expletive Redacted] jokes.\"\r\n\r\n...";
         public override float Cooldown => 30f;
         public override GameObject EquipmentModel => Main.assetBundle.LoadAsset<GameObject>("Assets/PelreRen/MysteriousRemote/MysteriousRemoteHolder.prefab");
@@ -46,8 +46,7 @@ namespace PelreRen.Equipment
             partGradient.color = new Color32(140, 140, 140, 255);
             var partEffect = muteVFX.transform;
             var partSpark = partEffect.GetChild(0).GetComponent<ParticleSystemRenderer>();
-            Material sparkMat;
-            sparkMat = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<Material>(key: "RoR2/Base/IgniteOnKill/matOmniHitspark3Gasoline.mat").WaitForCompletion());
+            var sparkMat = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<Material>(key: "RoR2/Base/IgniteOnKill/matOmniHitspark3Gasoline.mat").WaitForCompletion());
             sparkMat.SetTexture("_RemapTex", Main.assetBundle.LoadAsset<Texture2D>("Assets/PelreRen/texRampGray.png"));
             partSpark.material = sparkMat;
             var partLight = partEffect.GetChild(1).GetComponent<Light>();
